@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using EACommon.MessageContracts.DataContracts;
 using IxleRel.WPF;
 using log4net;
 using System.Threading;
