@@ -8,11 +8,12 @@ namespace IxleRel.Tests
         [Fact]
         public void ReadsBothFormsInAnyCase()
         {
-            var parser = new CmdLineParser(new[] { "/Uninstall", @"C:\Agent", "/TOKEN=abc", "/empty=", "/last" });
+            var parser = new CmdLineParser(new[] { "/Uninstall", @"C:\Agent", "/TOKEN=abc", "/empty=", "/base64=a=b==", "/last" });
 
             Assert.Equal(@"C:\Agent", parser.GetArgValue("/uninstall"));
             Assert.Equal("abc", parser.GetArgValue("/token"));
             Assert.Equal("", parser.GetArgValue("/empty"));
+            Assert.Equal("a=b==", parser.GetArgValue("/base64"));
             Assert.Null(parser.GetArgValue("/last"));
             Assert.Null(parser.GetArgValue("/missing"));
         }

@@ -66,10 +66,9 @@ namespace EACommon.Utils
                 found = args.Where(a => a.StartsWith(argAssignment, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (!string.IsNullOrEmpty(found))
                 {
-                    // A value that itself contains "=" produces more than two tokens and yields
-                    // null. For example, "key=a=b" gives three tokens. "key=" yields an empty
-                    // string rather than null.
-                    var tokens = found.Split('=');
+                    // Only the first "=" splits, so a value may itself contain "=": "key=a=b"
+                    // gives "a=b". "key=" yields an empty string rather than null.
+                    var tokens = found.Split(new[] { '=' }, 2);
                     if (tokens.Length == 2)
                     {
                         argValue = tokens[1];
