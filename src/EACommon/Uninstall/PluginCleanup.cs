@@ -63,13 +63,13 @@ namespace EACommon.Uninstall
 
                 // remove any old settings files
                 string[] knownExtensions = new string[] { ".old", ".txt" };
-                // GetExtension returns the leading dot, and Contains on the array is case
-                // sensitive, so "notes.TXT" is not matched. The search covers every subfolder, and
+                // GetExtension returns the leading dot, and it is matched ignoring case, so
+                // "notes.TXT" is matched too. The search covers every subfolder, and
                 // it throws if dirName does not exist; the outer catch handles that, but the
                 // folder deletions below are then skipped as well.
                 IEnumerable<string> pathsWithKnownExtensions =
                     Directory.GetFiles(dirName, "*.*", SearchOption.AllDirectories)
-                        .Where(s => knownExtensions.Contains(Path.GetExtension(s)));
+                        .Where(s => knownExtensions.Contains(Path.GetExtension(s), StringComparer.OrdinalIgnoreCase));
 
                 // ToList fixes the file list before any deletion begins, so the lazy query is not
                 // enumerated again while files are being removed.
