@@ -50,9 +50,14 @@ namespace IxleRel.Updating
                                 log.Info("Adding Sqlite assembly redirect to the runtime section in the application configuration file");
 
                                 // The block goes just before the closing assemblyBinding tag,
-                                // inside the existing binding element.
+                                // inside the existing binding element. Without that element, one
+                                // holding the block goes just before the closing runtime tag.
                                 int index = sectionXml.IndexOf("</assemblyBinding>", StringComparison.OrdinalIgnoreCase);
-                                string updatedSectionXml = sectionXml.Insert(index, SqliteAssemblyInfoXml);
+                                string updatedSectionXml = (index != -1)
+                                    ? sectionXml.Insert(index, SqliteAssemblyInfoXml)
+                                    : sectionXml.Insert(sectionXml.LastIndexOf("</runtime>", StringComparison.OrdinalIgnoreCase),
+                                        @"    <assemblyBinding xmlns=""urn:schemas-microsoft-com:asm.v1"">" + Environment.NewLine +
+                                        SqliteAssemblyInfoXml + Environment.NewLine + "    </assemblyBinding>" + Environment.NewLine);
 
                                 section.SectionInformation.SetRawXml(updatedSectionXml);
                                 config.Save();
