@@ -41,8 +41,7 @@ namespace EACommon.Utils
         public bool ExistsWithAssignment(string arg)
         {
             string argAssignment = arg + "=";
-            var result = args.Any(a => a.StartsWith(argAssignment, StringComparison.OrdinalIgnoreCase));
-            return result;
+            return args.Any(a => a.StartsWith(argAssignment, StringComparison.OrdinalIgnoreCase));
         }
         public string GetArgValue(string arg)
         {
