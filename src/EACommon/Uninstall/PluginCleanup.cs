@@ -210,13 +210,13 @@ namespace EACommon.Uninstall
         {
             try
             {
-                string pluginInstallMarkerDirInfo=Path.GetDirectoryName(pluginInstallMarker);
+                string pluginInstallMarkerDirectory = Path.GetDirectoryName(pluginInstallMarker);
 
                 // GetDirectoryName returns null for a root path, and CreateDirectory then throws.
                 // That exception is caught and logged, and no marker is written.
-                if (!Directory.Exists(pluginInstallMarkerDirInfo))
+                if (!Directory.Exists(pluginInstallMarkerDirectory))
                 {
-                    Directory.CreateDirectory(pluginInstallMarkerDirInfo);
+                    Directory.CreateDirectory(pluginInstallMarkerDirectory);
                 }
 
                 // Create install marker file
